@@ -19,7 +19,7 @@ namespace Brimerel.Agent.ServiceRestart
       {
         RestartUtility._isRestartRunning = true;
         System.Console.WriteLine("Starting windows service '" + RestartUtility.AgentServiceName + "' (Almanac Agent).");
-        ServiceController serviceController = new ServiceController(RestartUtility.AgentServiceName);
+        using ServiceController serviceController = new ServiceController(RestartUtility.AgentServiceName);
         int tickCount1 = Environment.TickCount;
         System.TimeSpan timeout = System.TimeSpan.FromMilliseconds(30000.0);
         // A start-pending service is treated as running, so no second Start is issued.

@@ -14,7 +14,7 @@ namespace System.ServiceProcess
     Running
   }
 
-  public class ServiceController
+  public class ServiceController : IDisposable
   {
     private readonly string _path;
 
@@ -47,6 +47,10 @@ namespace System.ServiceProcess
           throw new TimeoutException("The service did not reach " + desiredStatus + " in time.");
         Thread.Sleep(100);
       }
+    }
+
+    public void Dispose()
+    {
     }
   }
 }

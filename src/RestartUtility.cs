@@ -20,7 +20,7 @@ namespace Brimerel.Agent.ServiceRestart
         RestartUtility._isRestartRunning = true;
         System.Console.WriteLine("Starting windows service '" + RestartUtility.AgentServiceName + "' (Almanac Agent).");
         using ServiceController serviceController = new ServiceController(RestartUtility.AgentServiceName);
-        int tickCount1 = Environment.TickCount;
+        int startTickCount = Environment.TickCount;
         System.TimeSpan timeout = System.TimeSpan.FromMilliseconds(30000.0);
         // A start-pending service is treated as running, so no second Start is issued.
         if (serviceController.Status == ServiceControllerStatus.Running || serviceController.Status == ServiceControllerStatus.StartPending)
@@ -35,10 +35,9 @@ namespace Brimerel.Agent.ServiceRestart
             // Start would throw while the service is still stopping, so wait for Stopped first.
             serviceController.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
           }
-          int tickCount2 = Environment.TickCount;
           // One shared 30-second budget: time spent waiting for the stop is subtracted, e.g. 12000
           // ms waited leaves 18000 ms for the start.
-          timeout = System.TimeSpan.FromMilliseconds((double) (30000 - (tickCount2 - tickCount1)));
+          timeout = System.TimeSpan.FromMilliseconds((double) (30000 - (Environment.TickCount - startTickCount)));
           serviceController.Start();
           serviceController.WaitForStatus(ServiceControllerStatus.Running, timeout);
           System.Console.WriteLine("Service has restarted ");

@@ -21,7 +21,7 @@ namespace Brimerel.Agent.ServiceRestart
         System.Console.WriteLine("Starting windows service '" + RestartUtility.AgentServiceName + "' (Almanac Agent).");
         using ServiceController serviceController = new ServiceController(RestartUtility.AgentServiceName);
         int startTickCount = Environment.TickCount;
-        System.TimeSpan timeout = System.TimeSpan.FromMilliseconds(30000.0);
+        System.TimeSpan timeout = System.TimeSpan.FromMilliseconds(30000);
         // A start-pending service is treated as running, so no second Start is issued.
         if (serviceController.Status == ServiceControllerStatus.Running || serviceController.Status == ServiceControllerStatus.StartPending)
         {
@@ -37,7 +37,7 @@ namespace Brimerel.Agent.ServiceRestart
           }
           // One shared 30-second budget: time spent waiting for the stop is subtracted, e.g. 12000
           // ms waited leaves 18000 ms for the start.
-          timeout = System.TimeSpan.FromMilliseconds((double) (30000 - (Environment.TickCount - startTickCount)));
+          timeout = System.TimeSpan.FromMilliseconds(30000 - (Environment.TickCount - startTickCount));
           serviceController.Start();
           serviceController.WaitForStatus(ServiceControllerStatus.Running, timeout);
           System.Console.WriteLine("Service has restarted ");
